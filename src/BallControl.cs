@@ -63,6 +63,7 @@ public class BallControl : MonoBehaviour {
     public void StartPlay()
     {
         play = true;
+        beginPos = Input.mousePosition;
         particle.SetActive(true);
     }
 

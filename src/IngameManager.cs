@@ -83,6 +83,7 @@ public class IngameManager : MonoBehaviour {
     }
 
     private void InitSystem() {
+        SoundManager.Instance.TurnVolume(DataManager.Instance.soundOn);
         SoundManager.Instance.PlayIngameBGM(0);
         LoadStage();
         uiManager.Init();

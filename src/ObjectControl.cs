@@ -239,8 +239,8 @@ public class ObjectControl : MonoBehaviour
 
     /// <summary>
     /// Resets the pick history once every stage id has an entry and nothing remains drawable: if
-    /// all ids hit overlapCount the counts are cleared, otherwise the recent list is cleared to
-    /// free the remaining ids.
+    /// all ids hit overlapCount the counts and the recent list are cleared, otherwise the recent
+    /// list is cleared to free the remaining ids.
     /// </summary>
     private void CleanMapData(int _part)
     {
@@ -270,6 +270,7 @@ public class ObjectControl : MonoBehaviour
         if (fullCount >= maxMapData)
         {
             PartIdDic[_part].Clear();
+            savePartList[_part].Clear();
         }
         else
         {
@@ -382,7 +383,7 @@ public class ObjectControl : MonoBehaviour
     /// line. When continuing, the existing tiles are reused and blocks at or behind the start line
     /// are skipped.
     /// </summary>
-    public void MakeObject(bool _continue)
+    public void MakeObject(bool _continue = false)
     {
         if (!_continue)
         {
@@ -415,7 +416,7 @@ public class ObjectControl : MonoBehaviour
 
             for (int x = 0; x < WIDTH; x++)
             {
-                if (tiles[dataIndex].FirstType == FieldTile.TYPE.EMPTY)
+                if (tiles[dataIndex].FirstType == FieldTile.TYPE.NONE)
                 {
                     dataIndex++;
                     if (dataIndex >= tiles.Count)
@@ -444,7 +445,7 @@ public class ObjectControl : MonoBehaviour
                 }
 
                 MakeBlockObject(tiles[dataIndex], tmp.transform, x, 0, true);
-                if (tiles[dataIndex].SecondType != FieldTile.TYPE.EMPTY)
+                if (tiles[dataIndex].SecondType != FieldTile.TYPE.NONE)
                 {
                     MakeBlockObject(tiles[dataIndex], tmp.transform, x, 0, false);
                 }

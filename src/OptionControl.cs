@@ -4,6 +4,11 @@ public class OptionControl : MonoBehaviour
 {
     public GameObject[] muteIcon;
 
+    private void Start()
+    {
+        Init();
+    }
+
     public void Init()
     {
         // The icons show the inverse of soundOn; index 0 is the sound-on icon, index 1 the muted
