@@ -26,6 +26,15 @@ public abstract class Fresh : IDisposable
         Console.SetOut(log);
     }
 
+    /// <summary>
+    /// A second start of the program: the objects are gone, the saved settings are read again.
+    /// </summary>
+    protected void SecondStart()
+    {
+        Engine.Reset();
+        PlayerPrefs.filePath = prefs;
+    }
+
     public void Dispose()
     {
         File.Delete(prefs);

@@ -336,7 +336,11 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            objects.ForEach(o => o.destroyed = true);
+            foreach (GameObject o in objects)
+            {
+                o.destroyed = true;
+                o.components.ForEach(c => c.destroyed = true);
+            }
             objects.Clear();
             pendingDestroy.Clear();
             Physics.touching.Clear();
