@@ -278,7 +278,7 @@ public class GameTests : Fresh
     }
 
     [Fact]
-    public void StagePicksSkipRecentOnesAndTheHistoryNeverStarves()
+    public async Task StagePicksSkipRecentOnesAndTheHistoryNeverStarves()
     {
         game = new GameHost();
         ObjectControl objects = game.manager.objCtrl;
@@ -288,7 +288,7 @@ public class GameTests : Fresh
         {
             for (int i = 0; i < picks.Length; i++) picks[i] = (int)pick.Invoke(objects, new object[] { 1 });
         });
-        Assert.True(draw.Wait(5000), "the pick loop starved");
+        Assert.Same(draw, await Task.WhenAny(draw, Task.Delay(5000)));
         for (int i = 1; i < picks.Length; i += 2)
         {
             Assert.NotEqual(picks[i], picks[i + 1]);
