@@ -44,7 +44,6 @@ namespace UnityEngine
 
         public static string filePath
         {
-            get { return file; }
             set { file = value; values = null; }
         }
 

@@ -6,8 +6,6 @@ namespace UnityEngine
     public struct Vector2
     {
         public float x, y;
-
-        public Vector2(float _x, float _y) { x = _x; y = _y; }
     }
 
     public struct Vector3
