@@ -84,7 +84,7 @@ namespace UnityEngine
             MarkDestroyed(_object);
         }
 
-        private static void MarkDestroyed(GameObject _object)
+        internal static void MarkDestroyed(GameObject _object)
         {
             _object.destroyed = true;
             Engine.objects.Remove(_object);
@@ -336,12 +336,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject o in objects)
-            {
-                o.destroyed = true;
-                o.components.ForEach(c => c.destroyed = true);
-            }
-            objects.Clear();
+            Array.ForEach(objects.ToArray(), Object.MarkDestroyed);
             pendingDestroy.Clear();
             Physics.touching.Clear();
             Time.timeScale = 1f;
