@@ -96,9 +96,10 @@ public class FieldTile : MonoBehaviour
     {
         if (first)
         {
-            // Setting the same type again does nothing, so the block is not rebuilt and keeps its
-            // rotation.
+            // Setting the same type again does nothing, so the block is not rebuilt.
             if (type == FirstBlockType) return;
+            // A second block cannot stay without the first one it rests on.
+            if (type == TYPE.NONE) ChangeTile(TYPE.NONE, false);
             FirstBlockType = type;
             FirstBlockName = ((int)FirstBlockType).ToString();
         }
@@ -220,6 +221,7 @@ public class FieldTile : MonoBehaviour
             currFirstTile = Instantiate(TileSets[(int)FirstBlockType - 1], transform);
             currFirstTile.name = TileSets[(int)FirstBlockType - 1].name;
             currFirstTile.transform.localPosition = Vector3.zero;
+            currFirstTile.transform.localEulerAngles = new Vector3(0f, FirstRotateAngle, 0f);
             ChangeColor(true, ColorOne);
         }
         else
@@ -247,6 +249,7 @@ public class FieldTile : MonoBehaviour
             }
     
             currSecondTile.transform.localPosition = new Vector3(0f, height, 0f);
+            currSecondTile.transform.localEulerAngles = new Vector3(0f, SecondRotateAngle, 0f);
             currSecondTile.SetActive(true);
             ChangeColor(false, ColorTwo);
         }

@@ -114,9 +114,14 @@ public class IngameManager : MonoBehaviour {
             objCtrl.BallPositionCheck();
         }
         camCtrl.CameraUpdate();
+    }
 
-        // Escape closes the no-ads popup first; only when no popup is open does it restart, and
-        // only from WAIT_RESTART.
+    /// <summary>
+    /// Key presses are read once per frame here, as FixedUpdate may run zero or several times in a
+    /// frame. Escape closes the no-ads popup first; only when no popup is open does it restart, and
+    /// only from WAIT_RESTART.
+    /// </summary>
+    private void Update() {
         BackBtnCheck();
     }
 
@@ -180,7 +185,6 @@ public class IngameManager : MonoBehaviour {
 
         objCtrl.RemoveObject();
         continueCount++;
-        TrackController.Instance.TrackEvent(TrackController.CATEGORY.GAMEPLAY, "ContinueReady", curStage.ToString(), string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
 
 
         // Undoes the 0.7 slow motion set on death.

@@ -222,9 +222,8 @@ public class ObjectControl : MonoBehaviour
                 return false;
             }
 
-            // Assumes blockList holds whole groups; a partly built final group would index past
-            // its end.
-            for (int i = firstLineNum; i < firstLineNum + lineGroupSize; i++)
+            // A partly built final group is switched on as far as it goes.
+            for (int i = firstLineNum; i < Mathf.Min(firstLineNum + lineGroupSize, blockList.Count); i++)
             {
                 blockList[i].SetActive(true);
             }

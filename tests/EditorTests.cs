@@ -37,6 +37,12 @@ public class EditorTests : Fresh
         editor.Execute("color 0 3 BLUE second");
         editor.Execute("tile 0 3 box_q_01");
         editor.Execute("show");
+        editor.Execute("tile 0 5 box_s_01");
+        editor.Execute("rotate 0 5");
+        editor.Execute("tile 0 5 cone_l_01");
+        editor.Execute("tile 0 6 box_s_01");
+        editor.Execute("tile 0 6 box_xs_01 second");
+        editor.Execute("tile 0 6 NONE");
 
         FieldTile empty = editor.Tile(0, 1), tile = editor.Tile(0, 3);
         Assert.Equal(FieldTile.TYPE.NONE, empty.SecondBlockType);
@@ -48,6 +54,8 @@ public class EditorTests : Fresh
         Assert.Equal(("box_s_01", 0f, "cone_xs_01", 2f), (first.name, first.localPosition.y, second.name, second.localPosition.y));
         Assert.Equal("box_s_01R", first.GetChild(0).GetComponent<Renderer>().material.name);
         Assert.Matches("^usage: .*\n0 3: box_s_01 RED 90 MOVE_ALL_DIR 3 / second cone_xs_01 BLUE ", log.ToString());
+        Assert.Equal(90f, editor.Tile(0, 5).transform.GetChild(0).localEulerAngles.y);
+        Assert.Equal((FieldTile.TYPE.NONE, 0), (editor.Tile(0, 6).SecondBlockType, editor.Tile(0, 6).transform.childCount));
     }
 
     [Fact]

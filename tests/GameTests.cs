@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -275,6 +277,18 @@ public class GameTests : Fresh
         RunUntil(() => Lines.GetChild(39).gameObject.activeSelf, 200);
         Assert.InRange(Ball.position.z, 40f, 40.5f);
         Assert.False(Lines.GetChild(40).gameObject.activeSelf);
+
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Directory.CreateDirectory(Path.Combine(folder, "Resources", "MapData"));
+        Application.dataPath = folder;
+        Util.SaveBinaryDataList(new List<FieldTileData>(new FieldTileData[5 * 7]), "/Resources/MapData/", "st01_1");
+        Util.SaveBinaryDataList(new List<FieldTileData>(new FieldTileData[30 * 7]), "/Resources/MapData/", "st01_2");
+        SecondStart();
+        game = new GameHost(1, 1);
+        game.Execute("drag 0 10");
+        RunUntil(() => Lines.GetChild(34).gameObject.activeSelf, 200);
+        Assert.Equal(35, Lines.childCount);
+        Directory.Delete(folder, true);
     }
 
     [Fact]

@@ -52,6 +52,7 @@ namespace UnityEngine
         public static float Abs(float _f) { return Math.Abs(_f); }
         public static float Clamp(float _value, float _min, float _max) { return Math.Min(Math.Max(_value, _min), _max); }
         public static int Clamp(int _value, int _min, int _max) { return Math.Min(Math.Max(_value, _min), _max); }
+        public static int Min(int _a, int _b) { return Math.Min(_a, _b); }
         public static float Clamp01(float _value) { return Clamp(_value, 0f, 1f); }
         public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
     }
