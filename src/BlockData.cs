@@ -118,7 +118,7 @@ public class BlockData : MonoBehaviour
         Vector3 axis = Vector3.up;
         while(true) {
             // actionValue is the spin rate in degrees per second.
-            rig.transform.Rotate(axis * Time.deltaTime * (float)actionValue);
+            rig.transform.Rotate(axis * Time.deltaTime * actionValue);
             yield return null;
         }
     }

@@ -227,12 +227,12 @@ public class IngameManager : MonoBehaviour {
 
     private void ReadyAction() {
         uiManager.ShowReadyUI();
-        TrackController.Instance.TrackEvent(TrackController.CATEGORY.FUNNEL, string.Format("Stage{0:000}Ready", (object)curStage), string.Empty, string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
+        TrackController.Instance.TrackEvent(TrackController.CATEGORY.FUNNEL, string.Format("Stage{0:000}Ready", curStage), string.Empty, string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
         TrackController.Instance.TrackEvent(TrackController.CATEGORY.GAMEPLAY, "StageAnyReady", curStage.ToString(), string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
     }
 
     private void PlayAction() {
-        TrackController.Instance.TrackEvent(TrackController.CATEGORY.FUNNEL, string.Format("Stage{0:000}Start", (object)curStage), string.Empty, string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
+        TrackController.Instance.TrackEvent(TrackController.CATEGORY.FUNNEL, string.Format("Stage{0:000}Start", curStage), string.Empty, string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
         TrackController.Instance.TrackEvent(TrackController.CATEGORY.GAMEPLAY, "StageAnyStart", curStage.ToString(), string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
         TapjoyEvent.TrackCohort(0, curStage);
         ballCtrl.StartPlay();
@@ -255,7 +255,7 @@ public class IngameManager : MonoBehaviour {
             StartCoroutine(DieAnimation());
         }
         else {
-            TrackController.Instance.TrackEvent(TrackController.CATEGORY.FUNNEL, string.Format("Stage{0:000}Clear", (object)curStage), string.Empty, string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
+            TrackController.Instance.TrackEvent(TrackController.CATEGORY.FUNNEL, string.Format("Stage{0:000}Clear", curStage), string.Empty, string.Empty, string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
             TrackController.Instance.TrackEvent(TrackController.CATEGORY.GAMEPLAY, "StageAnyClear", curStage.ToString(), continueCount.ToString(), string.Empty, 0L, string.Empty, 0L, string.Empty, 0L);
             // Runs before curStage is advanced, so placements use the stage just cleared.
             PlacementCheck();
@@ -316,7 +316,7 @@ public class IngameManager : MonoBehaviour {
         // only "ClearAny".
         if (curStage % 5 == 0 && curStage <= 20)
         {
-            TapjoyEvent.PlacementCall(new[] { "ClearAny", string.Format("Clear{0:000}", (object)curStage) }, true);
+            TapjoyEvent.PlacementCall(new[] { "ClearAny", string.Format("Clear{0:000}", curStage) }, true);
         }
         else
         {

@@ -553,7 +553,7 @@ public class ObjectControl : MonoBehaviour
             tmp = _tr.GetChild(i);
             // Each block child is registered under its instance id; Add throws if the same id is
             // registered twice.
-            blockColorDic.Add(tmp.gameObject.GetInstanceID(), (COLOR_TYPE)_color);
+            blockColorDic.Add(tmp.gameObject.GetInstanceID(), _color);
             tmp.gameObject.GetComponent<Renderer>().material = blockMatDic[_type][_colorIdx];
             // DROP and NONE actions get no BlockData component.
             if (_action != FieldTile.ACTION_TYPE.NONE && _action != FieldTile.ACTION_TYPE.DROP)
