@@ -367,7 +367,7 @@ public class IngameManager : MonoBehaviour {
         // When showing fails, a load is requested so a later call can succeed.
         if (!ADxEvent.Instance.ShowInterstitial(AdShowCallback)) {
             Util.DebugLog("Interstital ads failed..");
-            Pritavel.ADxEvent.ADxEvent.Instance.LoadInterstitial();
+            ADxEvent.Instance.LoadInterstitial();
         }
     }
 
@@ -385,7 +385,7 @@ public class IngameManager : MonoBehaviour {
 
         if (!ADxEvent.Instance.ShowRewaredVideo(GetRewardResurrection)) {
             Util.DebugLog("Game Over Resurrection Ad Failed..");
-            Pritavel.ADxEvent.ADxEvent.Instance.LoadRewarededVideo();
+            ADxEvent.Instance.LoadRewarededVideo();
         }
     }
 

@@ -364,7 +364,7 @@ public class ObjectControl : MonoBehaviour
             // Stops loading further parts once a full 7×60 grid of tiles is already loaded.
             if (mapData.Count >= WIDTH * HEIGHT)
             {
-                Util.DebugLog(string.Format("map load stop : tile list over"));
+                Util.DebugLog("map load stop : tile list over");
                 break;
             }
 

@@ -109,7 +109,7 @@ namespace Pritavel.SocialUtility
                     }
                     else
                     {
-                        callback(string.Format("Authenticate fail"), null);
+                        callback("Authenticate fail", null);
                     }
                 });
             }
@@ -151,7 +151,7 @@ namespace Pritavel.SocialUtility
                     {
                         if (callback != null)
                         {
-                            callback(string.Format("Authenticate fail"));
+                            callback("Authenticate fail");
                         }
                     }
                 });
@@ -199,7 +199,7 @@ namespace Pritavel.SocialUtility
                     {
                         if (callback != null)
                         {
-                            callback(string.Format("Authenticate fail"));
+                            callback("Authenticate fail");
                         }
                     }
                 });
@@ -235,7 +235,7 @@ namespace Pritavel.SocialUtility
                     {
                         if (callback != null)
                         {
-                            callback(string.Format("Authenticate fail"));
+                            callback("Authenticate fail");
                         }
                     }
                 });
