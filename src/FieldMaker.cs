@@ -105,8 +105,7 @@ public class FieldMaker : MonoBehaviour
     public void ImportMap(string path)
     {
         RemoveMap();
-        string str = string.Empty;
-        str = System.IO.Path.GetFileName(path);
+        string str = System.IO.Path.GetFileName(path);
         // The stage name is the file name without ".txt" and is also used as the save name on the
         // next export.
         str = str.Replace(".txt", string.Empty);

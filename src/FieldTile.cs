@@ -216,7 +216,7 @@ public class FieldTile : MonoBehaviour
             {
                 DestroyImmediate(currFirstTile);
             }
-            if ((int)FirstBlockType == 0) return;
+            if (FirstBlockType == TYPE.NONE) return;
             // TileSets index is type minus one, since TYPE 0 is NONE and never spawns.
             currFirstTile = Instantiate(TileSets[(int)FirstBlockType - 1], transform);
             currFirstTile.name = TileSets[(int)FirstBlockType - 1].name;
@@ -230,7 +230,7 @@ public class FieldTile : MonoBehaviour
             {
                 DestroyImmediate(currSecondTile);
             }
-            if ((int)SecondBlockType == 0) return;
+            if (SecondBlockType == TYPE.NONE) return;
             currSecondTile = Instantiate(TileSets[(int)SecondBlockType - 1], transform);
             currSecondTile.name = TileSets[(int)SecondBlockType - 1].name;
             // Hidden during the cast so the new block does not hit itself and the cast lands on

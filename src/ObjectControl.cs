@@ -117,7 +117,6 @@ public class ObjectControl : MonoBehaviour
         object obj;
         do
         {
-            obj = null;
             if (j == 2)
             {
                 i++;
