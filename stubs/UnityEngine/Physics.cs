@@ -80,12 +80,13 @@ namespace UnityEngine
             List<Collider> colliders = Engine.Live<Collider>();
             HashSet<(int, int)> now = new HashSet<(int, int)>();
             List<(Collider, Collider)> entered = new List<(Collider, Collider)>();
+            HashSet<Collider> moving = new HashSet<Collider>(colliders.FindAll(Dynamic));
             foreach (Collider a in colliders)
             {
-                if (!Dynamic(a)) continue;
+                if (!moving.Contains(a)) continue;
                 foreach (Collider b in colliders)
                 {
-                    if (a == b || (Dynamic(b) && b.id < a.id) || !Overlap(a, b)) continue;
+                    if (a == b || (moving.Contains(b) && b.id < a.id) || !Overlap(a, b)) continue;
                     (int, int) key = (Math.Min(a.id, b.id), Math.Max(a.id, b.id));
                     now.Add(key);
                     if (!touching.Contains(key)) entered.Add((a, b));
